@@ -161,7 +161,7 @@ namespace Renmenia
         public static NotifyIconViewModel NotifyIconViewModel { get; internal set; }
         public static SubscriptionDB SubScriptionDB { get; internal set; }
 
-        public static ArrayList apiURLList = new ArrayList {"https://links.example", "http://203.0.113.1:3306", "http://203.0.113.2:3306", "http://203.0.113.3:3306", "http://203.0.113.4:3306", "http://203.0.113.5:3306", "http://203.0.113.6:3306", "http://203.0.113.7:3306" };
+        public static List<string> apiURLList = new List<string> {"https://links.example", "http://203.0.113.1:3306", "http://203.0.113.2:3306", "http://203.0.113.3:3306", "http://203.0.113.4:3306", "http://203.0.113.5:3306", "http://203.0.113.6:3306", "http://203.0.113.7:3306" };
 
         public static bool AccountInactive { get; internal set; }
         public static bool IsSubScriptionCancelled = false;

@@ -1,5 +1,6 @@
 using MySql.Data.MySqlClient;
 using System;
+using System.Configuration;
 using System.Security.Authentication;
 
 namespace Renmenia.Models
@@ -27,6 +28,12 @@ namespace Renmenia.Models
             get { return connection; }
         }
 
+
+        // A value of App.config's appSettings, or the built-in one when the key is not set
+        protected static string Setting(string key, string defaultValue)
+        {
+            return ConfigurationManager.AppSettings[key] ?? defaultValue;
+        }
 
         public static DBConnection Instance()
         {

@@ -1,7 +1,6 @@
 using FontAwesome.WPF;
 using Renmenia.Models;
 using Renmenia.ViewModels;
-using Renmenia.Windows;
 using System.IO.Compression;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;

@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using Renmenia.Properties;
 using Renmenia.ViewModels;
-using Renmenia.Windows;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -231,7 +230,7 @@ namespace Renmenia.Models
 
             var networkConfigMng = new ManagementClass("Win32_NetworkAdapterConfiguration");
             var networkConfigs = networkConfigMng.GetInstances();
-            foreach (var managementObject in networkConfigs)
+            foreach (ManagementObject managementObject in networkConfigs)
             {
                 if ((bool)managementObject["IPEnabled"])
                 {

@@ -15,10 +15,10 @@ namespace Renmenia.Models
 
         public SubscriptionDB()
         {
-            Server = "203.0.113.10";
+            Server = Setting("DbServer", "203.0.113.10");
             DatabaseName = "subscriptions";
-            UserName = "<DB_USER>";
-            Password = "<DB_PASSWORD>";
+            UserName = Setting("DbUser", "<DB_USER>");
+            Password = Setting("DbPassword", "<DB_PASSWORD>");
         }
 
         public void LoadSubscription(string userEmail)

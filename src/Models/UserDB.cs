@@ -10,10 +10,10 @@ namespace Renmenia.Models
     {
         public UserDB()
         {
-            Server = "203.0.113.10";
+            Server = Setting("DbServer", "203.0.113.10");
             DatabaseName = "radius";
-            UserName = "<DB_USER>";
-            Password = "<DB_PASSWORD>";
+            UserName = Setting("DbUser", "<DB_USER>");
+            Password = Setting("DbPassword", "<DB_PASSWORD>");
         }
 
         public bool ChangePassword(string newPassword )

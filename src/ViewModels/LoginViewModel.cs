@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Newtonsoft.Json;
 using System.Timers;
 using Renmenia.Models;
-using Renmenia.Windows;
 using MySql.Data.MySqlClient;
 using System.ComponentModel;
 using FontAwesome.WPF;

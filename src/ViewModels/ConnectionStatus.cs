@@ -1,0 +1,10 @@
+namespace Renmenia.ViewModels
+{
+    public enum ConnectionStatus
+    {
+        Disconnected,
+        Connecting,
+        Connected,
+        ConnectFailed
+    }
+}
