@@ -340,7 +340,7 @@ namespace Renmenia
                 {
                     InstallAdapter();
                 }
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
                     Communication.GetMainURLs(Global.apiURLList[i].ToString());
                 }

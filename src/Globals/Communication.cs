@@ -1193,7 +1193,7 @@ namespace Renmenia.Globals
 
                                 int id = serverItem["id"].ToObject<int>();
                                 string area = serverItem["area"].ToObject<String>();
-                                string name = serverItem["name"].ToObject<String>();
+                                string name = serverItem["server_name"].ToObject<String>();
                                 string ip = serverItem["ip"].ToObject<String>();
                                 LocationData model = new LocationData
                                 {

@@ -272,21 +272,20 @@ namespace Renmenia.ViewModels
         }
 
         /// <summary>
-        /// The labels show the values from the previous call and are refreshed only afterwards.
-        /// Only the first interface returned by GetAllNetworkInterfaces is read. For example,
-        /// 3,145,728 bytes sent with a previous value of 0 gives 3,145,728 / 1024 = 3072, then 3072
-        /// / 1024 = 3, shown on the next call as "3 KB/s".
+        /// Shows the kilobytes sent and received since the previous call. Only the first interface
+        /// returned by GetAllNetworkInterfaces is read. For example, 3,145,728 bytes sent since
+        /// the previous call shows as "3072 KB/s".
         /// </summary>
         public void GetNetSpeed()
         {
+            interfaceStats = NetworkInterface.GetAllNetworkInterfaces()[0].GetIPv4Statistics();
+            uploadspeed = (interfaceStats.BytesSent - previousbytessend) / 1024;
+            downloadspeed = (interfaceStats.BytesReceived - previousbytesreceived) / 1024;
+            previousbytessend = interfaceStats.BytesSent;
+            previousbytesreceived = interfaceStats.BytesReceived;
+
             NetDownloadSpeed = Math.Round((double)downloadspeed, 2).ToString() + " KB/s";
             NetUploadSpeed = Math.Round((double)uploadspeed, 2).ToString() + " KB/s";
-
-            interfaceStats = NetworkInterface.GetAllNetworkInterfaces()[0].GetIPv4Statistics();
-            uploadspeed = (interfaceStats.BytesSent / 1024 - previousbytessend) / 1024;
-            downloadspeed = (interfaceStats.BytesReceived / 1024 - previousbytesreceived) / 1024;
-            previousbytessend = uploadspeed;
-            previousbytesreceived = downloadspeed;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

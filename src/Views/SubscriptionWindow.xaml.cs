@@ -104,21 +104,20 @@ namespace Renmenia.Views
 
         private void setPrice()
         {
-            if (checkMethod == 0)
+            if (checkMethod == 2)
             {
                 // deviceIndex is zero-based, so the first entry (one device) adds nothing.
-                // Example: card, third entry (2), checkStatus 2 gives 2*5*3 = 30 and a total of
-                // 150+30 = 180元.
+                // Example: Alipay, third entry (2), checkStatus 2 (half year) gives 2*5*6 = 60 and
+                // a total of 150+60 = 210元.
                 int devicePrice = deviceIndex * 5;
-                // Here checkStatus is read as 1 to 4. A value of 0 matches no branch and keeps the
-                // single-period price.
-                if (checkStatus == 1)
+                // checkStatus is the product index, 0 (month) to 3 (year)
+                if (checkStatus == 0)
                     devicePrice = devicePrice;
-                else if (checkStatus == 2)
+                else if (checkStatus == 1)
                     devicePrice = devicePrice * 3;
-                else if (checkStatus == 3)
+                else if (checkStatus == 2)
                     devicePrice = devicePrice * 6;
-                else if (checkStatus == 4)
+                else if (checkStatus == 3)
                     devicePrice = devicePrice * 12;
 
                 int sum = totalPrice + devicePrice;
@@ -127,16 +126,16 @@ namespace Renmenia.Views
             }
             else
             {
-                // Same scaling without the factor 5. Example: deviceIndex 2 with checkStatus 4
+                // Same scaling without the factor 5. Example: deviceIndex 2 with checkStatus 3
                 // gives 24 and a total of 174美金.
                 int devicePrice = deviceIndex;
-                if (checkStatus == 1)
+                if (checkStatus == 0)
                     devicePrice = devicePrice;
-                else if (checkStatus == 2)
+                else if (checkStatus == 1)
                     devicePrice = devicePrice * 3;
-                else if (checkStatus == 3)
+                else if (checkStatus == 2)
                     devicePrice = devicePrice * 6;
-                else if (checkStatus == 4)
+                else if (checkStatus == 3)
                     devicePrice = devicePrice * 12;
 
                 int sum = totalPrice + devicePrice;
