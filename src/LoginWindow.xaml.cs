@@ -30,7 +30,6 @@ namespace Renmenia
             if (RegistryTools.GetSetting(Global.APP_NAME, "IsRemember", "No") == "Yes")
             {
                 Remember.IsChecked = true;
-                ShowSpinner();
                 Communication.LoginWithFile();
             }
         }
@@ -87,19 +86,17 @@ namespace Renmenia
             }
             else
             {
-                ShowSpinner();
-                Task.Run(() =>
-                {
-                    Global.LocalIPAddress = RegisterWindow.GetLocalIPAddress();
-                    String UUID = RegisterWindow.GetUUIDCommand();
-                    Global.isNotCallAPI = true;
-                    Global.apiFailedCount = 0;
-                    Communication.GetLogin(email, pwd, Global.LocalIPAddress, UUID);
-                });
+                StartLogin(email, pwd);
             }
         }
 
+        // The temporary login uses the device id as its account
         private void LoginTemp_Click(object sender, RoutedEventArgs e)
+        {
+            StartLogin(null, "temp");
+        }
+
+        private void StartLogin(string email, string pwd)
         {
             ShowSpinner();
             Task.Run(() =>
@@ -108,7 +105,7 @@ namespace Renmenia
                 String UUID = RegisterWindow.GetUUIDCommand();
                 Global.isNotCallAPI = true;
                 Global.apiFailedCount = 0;
-                Communication.GetLogin(UUID, "temp", Global.LocalIPAddress, UUID);
+                Communication.GetLogin(email ?? UUID, pwd, Global.LocalIPAddress, UUID);
             });
         }
 
