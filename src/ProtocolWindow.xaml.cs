@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 
 namespace Renmenia
@@ -18,6 +19,12 @@ namespace Renmenia
             OpenVPNOption.IsEnabled = Global.UserLevel != 2;
             V2RayOption.IsChecked = Global.VPN_PROTOCOL == Global.PROTOCOL_V2RAY;
             OpenVPNOption.IsChecked = Global.VPN_PROTOCOL == Global.PROTOCOL_OPENVPN;
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = true;
+            this.Hide();
         }
 
         private void V2Ray_Checked(object sender, RoutedEventArgs e)

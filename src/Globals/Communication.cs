@@ -146,7 +146,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.SplashWindow.goErrorWindow();
                     }
                     Console.WriteLine("{0} Response Time : {1}", url, "Server broken");
@@ -155,7 +155,7 @@ namespace Renmenia.Globals
             catch (Exception ex) {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.SplashWindow.goErrorWindow();
                 }
@@ -670,7 +670,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7)
+                    if (Global.apiFailedCount == Global.apiURLList.Count)
                     {
                         if (Global.LoginWindowStatus)
                             Global.LoginWindow.goErrorWindow();
@@ -683,7 +683,7 @@ namespace Renmenia.Globals
             catch (Exception ex) {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     if (Global.LoginWindowStatus)
                         Global.LoginWindow.goErrorWindow();
@@ -860,7 +860,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.ConnectWindow.goErrorWindow();
                     }
                     Console.WriteLine("Get Account {0} : {1}", url, "Server broken");
@@ -870,7 +870,7 @@ namespace Renmenia.Globals
             {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.ConnectWindow.goErrorWindow();
                 }
@@ -960,7 +960,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.ConnectWindow.goErrorWindow();
                     }
                     Console.WriteLine("Check Status {0} : {1}", url, "Server broken");
@@ -969,7 +969,7 @@ namespace Renmenia.Globals
             catch (Exception ex)
             {
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.ConnectWindow.goErrorWindow();
                 }
@@ -1080,7 +1080,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.RegisterWindow.goErrorWindow();
                     }
                     Console.WriteLine("Register {0} : {1}", url, "Server broken");
@@ -1090,7 +1090,7 @@ namespace Renmenia.Globals
             {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.RegisterWindow.goErrorWindow();
                 }
@@ -1263,7 +1263,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.SubscrWindow.goErrorWindow();
                     }
                     Console.WriteLine("Check Pay {0} : {1}", url, "Server broken");
@@ -1273,7 +1273,7 @@ namespace Renmenia.Globals
             {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.SubscrWindow.goErrorWindow();
                 }
@@ -1362,7 +1362,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.ProfileWindow.goErrorWindow();
                     }
                     Console.WriteLine("Get QianDao {0} : {1}", url, "Server broken");
@@ -1372,7 +1372,7 @@ namespace Renmenia.Globals
             {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.ProfileWindow.goErrorWindow();
                 }
@@ -1473,7 +1473,7 @@ namespace Renmenia.Globals
                 else
                 {
                     Global.apiFailedCount++;
-                    if (Global.apiFailedCount == 7) {
+                    if (Global.apiFailedCount == Global.apiURLList.Count) {
                         Global.RecordWindow.goErrorWindow();
                     }
                     Console.WriteLine("Get Records {0} : {1}", url, "Server broken");
@@ -1483,7 +1483,7 @@ namespace Renmenia.Globals
             {
                 Console.WriteLine(ex.Message);
                 Global.apiFailedCount++;
-                if (Global.apiFailedCount == 7)
+                if (Global.apiFailedCount == Global.apiURLList.Count)
                 {
                     Global.RecordWindow.goErrorWindow();
                 }

@@ -853,6 +853,7 @@ namespace Renmenia.ViewModels
                             {
                                 Global.ConnectWindow.V2rayuse_do();
                                 ManageConnection.DisconnectAndRemove();
+                                Global.ConnectWindow.ShowDisconnectStatus();
                             }
                         }
                         Global.LoggedInUser = "";
