@@ -18,7 +18,8 @@ namespace AccountApi
     public class AccountApiServer
     {
         private const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
-        // Minutes of use that a new trial account gets; under 1000, so the client times the session
+        // Minutes of use that a new trial or registered account gets; under 1000, so the client times
+        // the session
         private const int TRIAL_MINUTES = 60;
 
         private readonly HttpListener listener = new HttpListener();
@@ -141,7 +142,7 @@ namespace AccountApi
                 || (!string.IsNullOrEmpty(email) && FindUser("email", email) != null))
                 status = "bad";
             else
-                status = (string)NewUser(username, password, email ?? "", DateTime.Now)["username"];
+                status = (string)NewUser(username, password, email ?? "", DateTime.Now.AddMinutes(TRIAL_MINUTES))["username"];
             return new JsonArray(new JsonObject { ["username"] = status });
         }
 

@@ -28,7 +28,7 @@ namespace Renmenia.Tests
         {
             JObject reply = JObject.Parse(await Communication.CallWebAPI(LoginUrl("demo@example.com", "demo123")));
 
-            Assert.Equal("demo", (string)reply["sys"][0]["username"]);
+            Assert.Equal("demo@example.com", (string)reply["sys"][0]["username"]);
             Assert.Equal("1001", (string)reply["sys"][0]["userid"]);
             Assert.NotEmpty((JArray)reply["server"]["serverList"]);
             Assert.Equal(4, ((JArray)reply["product"]["productList"]).Count);
