@@ -139,6 +139,7 @@ namespace Renmenia
                 regkey.SetValue("Show", 0);
                 ShowMainWindow();
             }
+            regkey.Close();
         }
 
         internal static void ShowMainWindow()

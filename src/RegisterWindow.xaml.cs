@@ -56,8 +56,8 @@ namespace Renmenia
         internal static string GetUUIDCommand()
         {
             string s = string.Empty;
-            ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct");
-            ManagementObjectCollection moc = mc.GetInstances();
+            using (ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct"))
+            using (ManagementObjectCollection moc = mc.GetInstances())
             foreach (ManagementObject mo in moc)
             {
                 s = mo.Properties["UUID"].Value.ToString();
@@ -84,9 +84,12 @@ namespace Renmenia
 
             try
             {
-                WebClient client = new WebClient();
-                client.Credentials = CredentialCache.DefaultCredentials;
-                byte[] a = client.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //Create a byte array to hold the response data to a 'thread'.
+                byte[] a;
+                using (WebClient client = new WebClient())
+                {
+                    client.Credentials = CredentialCache.DefaultCredentials;
+                    a = client.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //Create a byte array to hold the response data to a 'thread'.
+                }
                 string result = System.Text.Encoding.Default.GetString(a); //Convert the byte to a string with the default encoding.
                 IP4Address = Regex.Match(result, @"(\d{1,3}\.){3}\d{1,3}").ToString(); //Get rid of all the tags so we've just got the IP
             }
@@ -217,12 +220,14 @@ namespace Renmenia
                 {
                     if (Global.LoginStatus == Global.LOGIN_SUCCESS)
                     {
-                        Global.LocalIPAddress = GetLocalIPAddress();
-                        String UUID = GetUUIDCommand();
-                        Global.isNotCallAPI = true;
-                        Global.apiFailedCount = 0;
-                        Communication.GetLogin(username, password, Global.LocalIPAddress, UUID);
-
+                        Task.Run(() =>
+                        {
+                            Global.LocalIPAddress = GetLocalIPAddress();
+                            String UUID = GetUUIDCommand();
+                            Global.isNotCallAPI = true;
+                            Global.apiFailedCount = 0;
+                            Communication.GetLogin(username, password, Global.LocalIPAddress, UUID);
+                        });
                     }
                     else if (Global.LoginStatus == Global.LOGIN_ACCOUNT_INCORRECT)
                     {

@@ -396,7 +396,7 @@ namespace Renmenia.Globals
             try
             {
                 // Build Login API
-                var loginAPI = Global.APP_API_URL + _Get_Login + email + "&psw=" + password + "&ip=" + deviceIp + "&imei=" + deviceSeries;
+                var loginAPI = Global.APP_API_URL + _Get_Login + Uri.EscapeDataString(email) + "&psw=" + Uri.EscapeDataString(password) + "&ip=" + deviceIp + "&imei=" + deviceSeries;
 
                 if (password == "temp") {
                     loginAPI = Global.APP_API_URL + _Get_tempLogin + email + "&ip=" + deviceIp;
@@ -998,7 +998,7 @@ namespace Renmenia.Globals
             try
             {
                 // Build Register API
-                var loginAPI = Global.APP_API_URL + _Get_Register + username + "&psw=" + password + "&email=" + email + "&mobile=" + mobile + "&code=" + code + "&imei=" + deviceSeries;
+                var loginAPI = Global.APP_API_URL + _Get_Register + Uri.EscapeDataString(username) + "&psw=" + Uri.EscapeDataString(password) + "&email=" + Uri.EscapeDataString(email) + "&mobile=" + Uri.EscapeDataString(mobile) + "&code=" + Uri.EscapeDataString(code) + "&imei=" + deviceSeries;
 
                 // Get Response fron server
                 string responseString;
@@ -1106,7 +1106,7 @@ namespace Renmenia.Globals
             try
             {
                 // Build the login API
-                var loginAPI = Global.APP_API_URL + _Get_Login + Global.LoggedInUser + "&psw=" + Global.Password + "&ip=" + Global.LocalIPAddress + "&imei=" + macAddr;
+                var loginAPI = Global.APP_API_URL + _Get_Login + Uri.EscapeDataString(Global.LoggedInUser) + "&psw=" + Uri.EscapeDataString(Global.Password) + "&ip=" + Global.LocalIPAddress + "&imei=" + macAddr;
 
                 if (Global.Password == "temp")
                 {
@@ -1500,7 +1500,7 @@ namespace Renmenia.Globals
             {
                 Global.ConnectWindow.Spinner.Visibility = Visibility.Visible;
                 // Build Login API
-                var serverAPI = Global.APP_API_URL + _Get_Login + email + "&psw=" + password + "&ip=" + deviceIp + "&imei=" + deviceSeries;
+                var serverAPI = Global.APP_API_URL + _Get_Login + Uri.EscapeDataString(email) + "&psw=" + Uri.EscapeDataString(password) + "&ip=" + deviceIp + "&imei=" + deviceSeries;
 
                 if (password == "temp")
                 {
@@ -1627,6 +1627,11 @@ namespace Renmenia.Globals
                 Console.WriteLine(ex.Message);
                 Global.ConnectWindow.Spinner.Visibility = Visibility.Hidden;
             }
+            finally
+            {
+                // Also when the request fails or the reply is a user error
+                Global.ConnectWindow.Spinner.Visibility = Visibility.Hidden;
+            }
         }
         public async static Task<bool> ServerTest(string url)
         {
@@ -1688,7 +1693,6 @@ namespace Renmenia.Globals
                     PingReply reply = await pingSender.SendPingAsync(url, timeout);
                     var now = DateTime.Now;
                     Console.WriteLine("server url: " + url + " time:" + now.ToString());
-                    Console.ReadLine();
 
                     if (reply.Status == IPStatus.Success)
                     {
@@ -1751,14 +1755,16 @@ namespace Renmenia.Globals
                 HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpRequest.Method = "GET";
                 httpRequest.ContentType = "text/html;charset=UTF-8";
-                HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-                Stream stream = httpResponse.GetResponseStream();
-                StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string text = streamReader.ReadToEnd();
-                streamReader.Close();
-                stream.Close();
-                httpResponse.Close();
-                return true;
+                using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+                {
+                    Stream stream = httpResponse.GetResponseStream();
+                    StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
+                    string text = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    stream.Close();
+                    httpResponse.Close();
+                    return true;
+                }
             }
             catch (Exception)
             {

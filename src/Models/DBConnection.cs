@@ -56,8 +56,9 @@ namespace Renmenia.Models
                 {
                     string connectionString = String.Format("Server={0}; database={1}; UID={2}; password={3}", Server, DatabaseName, UserName, Password);
 
-                    connection = new MySqlConnection(connectionString);
-                    connection.Open();
+                    MySqlConnection opening = new MySqlConnection(connectionString);
+                    opening.Open();
+                    connection = opening;
                 }
             }
 

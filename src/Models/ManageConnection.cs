@@ -107,14 +107,14 @@ namespace Renmenia.Models
         {
             Global.FilteredListviewModel.UseServerTime = "正在连接，请耐心等待";
             Global.FilteredListviewModel.ConnectionStatus = ConnectionStatus.Connecting;
-            Global.FilteredListviewModel.SelectedFlag = new BitmapImage(new Uri($"Renmenia://" + $"{Global.ServerLocation.FlagURL}", UriKind.Relative));
+            Global.FilteredListviewModel.SelectedFlag = new BitmapImage(new Uri(Global.ServerLocation.FlagURL, UriKind.Relative));
         }
 
         private static void ConnectedCheckTimer_Tick(object sender, EventArgs e)
         {
             CheckConnection();
             Global.FilteredListviewModel.UseServerTime = "正在连接，请耐心等待";
-            Global.FilteredListviewModel.SelectedFlag = new BitmapImage(new Uri($"Renmenia://" + $"{Global.ServerLocation.FlagURL}", UriKind.Relative));
+            Global.FilteredListviewModel.SelectedFlag = new BitmapImage(new Uri(Global.ServerLocation.FlagURL, UriKind.Relative));
             if (connected)
             {
                 Global.FilteredListviewModel.ConnectionStatus = ConnectionStatus.Connected;
@@ -152,6 +152,8 @@ namespace Renmenia.Models
                 RedirectStandardOutput = true
             };
             p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
 
             var content = "";
 

@@ -17,8 +17,8 @@ namespace Renmenia.Models
         {
             Server = Setting("DbServer", "203.0.113.10");
             DatabaseName = "subscriptions";
-            UserName = Setting("DbUser", "<DB_USER>");
-            Password = Setting("DbPassword", "<DB_PASSWORD>");
+            UserName = Setting("DbUser", "");
+            Password = Setting("DbPassword", "");
         }
 
         public void LoadSubscription(string userEmail)
@@ -74,6 +74,7 @@ namespace Renmenia.Models
             }
             catch (Exception e)
             {
+                if (Connection != null) Close();
                 DEBUG.ShowMessage(e.Message);
             }
         }
@@ -100,6 +101,7 @@ namespace Renmenia.Models
                         if (sub_status.CompareTo("inactive") == 0 || DateTime.Now >= expireDt)
                         {
                             Global.AccountInactive = true; 
+                            Close();
                             return success;
                         }
 
@@ -118,6 +120,7 @@ namespace Renmenia.Models
             }
             catch (Exception e)
             {
+                if (Connection != null) Close();
                 DEBUG.ShowMessage(e.Message);
             }
 
@@ -169,6 +172,7 @@ namespace Renmenia.Models
             }
             catch (Exception e)
             {
+                if (Connection != null) Close();
                 DEBUG.ShowMessage(e.Message);
             }
 

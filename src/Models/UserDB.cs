@@ -12,8 +12,8 @@ namespace Renmenia.Models
         {
             Server = Setting("DbServer", "203.0.113.10");
             DatabaseName = "radius";
-            UserName = Setting("DbUser", "<DB_USER>");
-            Password = Setting("DbPassword", "<DB_PASSWORD>");
+            UserName = Setting("DbUser", "");
+            Password = Setting("DbPassword", "");
         }
 
         public bool ChangePassword(string newPassword )
@@ -55,6 +55,7 @@ namespace Renmenia.Models
             }
             catch (Exception e)
             {
+                if (Connection != null) Close();
                 DEBUG.ShowMessage(e.Message);
             }
 

@@ -638,8 +638,8 @@ namespace Renmenia.ViewModels
         {
 
             string uuid = string.Empty;
-            ManagementClass mclass = new ManagementClass("Win32_ComputerSystemProduct");
-            ManagementObjectCollection moc = mclass.GetInstances();
+            using (ManagementClass mclass = new ManagementClass("Win32_ComputerSystemProduct"))
+            using (ManagementObjectCollection moc = mclass.GetInstances())
             foreach (ManagementObject mo in moc)
             {
                 uuid = mo.Properties["UUID"].Value.ToString();
@@ -1186,7 +1186,7 @@ namespace Renmenia.ViewModels
                        Global.IsFromSetting = true;
                        Global.CURRENT_WINDOW = 3;
                        Global.RecordWindow = new RecordWindow();
-                       Application.Current.MainWindow = Global.SubscrWindow;
+                       Application.Current.MainWindow = Global.RecordWindow;
                        Global.RecordWindow.Show();
                        Global.ProfileWindow.Hide();
 
@@ -1506,6 +1506,8 @@ namespace Renmenia.ViewModels
                 RedirectStandardOutput = true,
             };
             p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
             string result = "";
 
             return result;

@@ -322,8 +322,8 @@ namespace Renmenia.Views
             // value throws at ToString.
             string uuid = string.Empty;
 
-            ManagementClass manageClass = new ManagementClass("Win32_ComputerSystemProduct");
-            ManagementObjectCollection manageCollection = manageClass.GetInstances();
+            using (ManagementClass manageClass = new ManagementClass("Win32_ComputerSystemProduct"))
+            using (ManagementObjectCollection manageCollection = manageClass.GetInstances())
             foreach (ManagementObject manageObject in manageCollection)
             {
                 uuid = manageObject.Properties["UUID"].Value.ToString();

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Pipes;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -63,6 +65,28 @@ namespace Renmenia.Tests
         {
             Assert.True(Communication.requestGet(api.BaseUrl + Communication._Get_Url));
             Assert.False(Communication.requestGet(AccountApiFixture.UnusedUrl));
+        }
+
+        [Fact]
+        public async Task Ping_test_of_a_reachable_server_answers_without_waiting_for_console_input()
+        {
+            TextReader console = Console.In;
+            using (var input = new AnonymousPipeServerStream(PipeDirection.Out))
+            {
+                // Console input that stays open and never gives a line
+                Console.SetIn(new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, input.ClientSafePipeHandle)));
+                try
+                {
+                    Task<bool> ping = Task.Run(() => Communication.PingTest("127.0.0.1"));
+
+                    Assert.Same(ping, await Task.WhenAny(ping, Task.Delay(10000)));
+                    Assert.True(await ping);
+                }
+                finally
+                {
+                    Console.SetIn(console);
+                }
+            }
         }
 
         [Fact]

@@ -26,6 +26,16 @@ namespace Renmenia.Tests
         }
 
         [Fact]
+        public void A_connection_that_failed_to_open_is_not_taken_as_open_on_the_next_call()
+        {
+            DBConnection db = OnTestServer(new SubscriptionDB());
+            db.Password = "wrong-db-pass";
+
+            Assert.ThrowsAny<Exception>(() => db.IsConnect());
+            Assert.ThrowsAny<Exception>(() => db.IsConnect());
+        }
+
+        [Fact]
         public void Login_with_a_wrong_password_fails()
         {
             Assert.False(OnTestServer(new SubscriptionDB()).Login("active@example.com", "wrong-pass"));
