@@ -194,27 +194,27 @@ namespace Renmenia.Globals
                         var username = parsedData["username"].ToObject<String>();
                         if (username == "user_erro")
                         {
-                            Global.LoginStatus = 202;
+                            Global.LoginStatus = Global.LOGIN_ACCOUNT_INCORRECT;
                         }
                         else if (username == "erro")
                         {
-                            Global.LoginStatus = 203;
+                            Global.LoginStatus = Global.LOGIN_PASSWORD_INCORRECT;
                         }
                         else
                         {
                             // If expired date is less than today, set login status to expired
                             if (parsedData["expiration"].ToObject<String>().Equals(""))
                             {
-                                Global.LoginStatus = 204;
+                                Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 Global.ExpiredDate = "";
                             }
                             else
                             {
                                 DateTime expired_date = parsedData["expiration"].ToObject<DateTime>();
                                 if (DateTime.Now >= expired_date)
-                                    Global.LoginStatus = 204;
+                                    Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 else
-                                    Global.LoginStatus = 201;
+                                    Global.LoginStatus = Global.LOGIN_SUCCESS;
                                 Global.ExpiredDate = expired_date.ToString();
                             }
 
@@ -262,12 +262,12 @@ namespace Renmenia.Globals
                             // Set Link Time
                             if (Global.LINK_TIME < 1000)
                             {
-                                Global.LoginStatus = 204;
+                                Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 DateTime curTime = DateTime.Now;
                                 Global.EXPIRE_TIME = curTime.AddMinutes(Global.LINK_TIME);
                                 Console.WriteLine("{0} {1}", curTime, Global.EXPIRE_TIME);
                             }
-                            else Global.LoginStatus = 201;
+                            else Global.LoginStatus = Global.LOGIN_SUCCESS;
 
                             // Loop through share url in case there is more than 1
                             string sharUrl = parsedData["share_url"].ToObject<String>();
@@ -374,7 +374,7 @@ namespace Renmenia.Globals
                 }
                 else
                 {
-                    Global.LoginStatus = 205;
+                    Global.LoginStatus = Global.LOGIN_NETWORK_ERROR;
                     if (Global.LoginWindowStatus)
                         Global.LoginWindow.TryLogin();
                     else
@@ -433,11 +433,11 @@ namespace Renmenia.Globals
                         var username = parsedData["username"].ToObject<String>();
                         if (username == "user_erro")
                         {
-                            Global.LoginStatus = 202;
+                            Global.LoginStatus = Global.LOGIN_ACCOUNT_INCORRECT;
                         }
                         else if (username == "erro")
                         {
-                            Global.LoginStatus = 203;
+                            Global.LoginStatus = Global.LOGIN_PASSWORD_INCORRECT;
                         }
                         else
                         {
@@ -451,16 +451,16 @@ namespace Renmenia.Globals
                             // If expired date is less than today, set login status to expired
                             if (parsedData["expiration"].ToObject<String>().Equals(""))
                             {
-                                Global.LoginStatus = 204;
+                                Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 Global.ExpiredDate = "";
                             }
                             else
                             {
                                 DateTime expired_date = parsedData["expiration"].ToObject<DateTime>();
                                 if (DateTime.Now >= expired_date)
-                                    Global.LoginStatus = 204;
+                                    Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 else
-                                    Global.LoginStatus = 201;
+                                    Global.LoginStatus = Global.LOGIN_SUCCESS;
                                 Global.ExpiredDate = expired_date.ToString();
                             }
 
@@ -511,12 +511,12 @@ namespace Renmenia.Globals
                             // Set Link Time
                             if (Global.LINK_TIME < 1000)
                             {
-                                Global.LoginStatus = 204;
+                                Global.LoginStatus = Global.LOGIN_EXPIRED;
                                 DateTime curTime = DateTime.Now;
                                 Global.EXPIRE_TIME = curTime.AddMinutes(Global.LINK_TIME);
                                 Console.WriteLine("{0} {1}", curTime, Global.EXPIRE_TIME);
                             }
-                            else Global.LoginStatus = 201;
+                            else Global.LoginStatus = Global.LOGIN_SUCCESS;
 
                             // Loop through share url in case there is more than 1
                             string sharUrl = parsedData["share_url"].ToObject<String>();
@@ -1018,14 +1018,14 @@ namespace Renmenia.Globals
                         var status = datum["username"].ToObject<String>();
                         if (status == "bad")
                         {
-                            Global.LoginStatus = 202;
+                            Global.LoginStatus = Global.LOGIN_ACCOUNT_INCORRECT;
                         }
                         else if (status == "erro")
                         {
-                            Global.LoginStatus = 203;
+                            Global.LoginStatus = Global.LOGIN_PASSWORD_INCORRECT;
                         } else
                         {
-                            Global.LoginStatus = 201;
+                            Global.LoginStatus = Global.LOGIN_SUCCESS;
                         }
 
                         Global.RegisterWindow.ShowStatus(username, password);
@@ -1136,19 +1136,19 @@ namespace Renmenia.Globals
                         var username = parsedData["username"].ToObject<String>();
                         if (username == "user_erro")
                         {
-                            Global.LoginStatus = 202;
+                            Global.LoginStatus = Global.LOGIN_ACCOUNT_INCORRECT;
                         }
                         else if (username == "erro")
                         {
-                            Global.LoginStatus = 203;
+                            Global.LoginStatus = Global.LOGIN_PASSWORD_INCORRECT;
                         }
                         else
                         {
                             DateTime expired_date = parsedData["expiration"].ToObject<DateTime>();
                             if (DateTime.Now >= expired_date)
-                                Global.LoginStatus = 204;
+                                Global.LoginStatus = Global.LOGIN_EXPIRED;
                             else
-                                Global.LoginStatus = 201;
+                                Global.LoginStatus = Global.LOGIN_SUCCESS;
                             Global.LoggedInUser = parsedData["username"].ToObject<String>();
                             Global.Password = parsedData["password"].ToObject<String>();
                             Global.ExpiredDate = expired_date.ToString();
@@ -1537,11 +1537,11 @@ namespace Renmenia.Globals
                         var username = parsedData["username"].ToObject<String>();
                         if (username == "user_erro")
                         {
-                            Global.LoginStatus = 202;
+                            Global.LoginStatus = Global.LOGIN_ACCOUNT_INCORRECT;
                         }
                         else if (username == "erro")
                         {
-                            Global.LoginStatus = 203;
+                            Global.LoginStatus = Global.LOGIN_PASSWORD_INCORRECT;
                         }
                         else
                         {

@@ -167,11 +167,11 @@ namespace Renmenia.ViewModels
             Global.CheckAndSetForeground();
             ExpiryDate = Global.ExpiredDate;
             Notice = Global.Notice;
-            // LoginStatus 201 hides the paid status and 204 shows it; any other value keeps the
+            // LOGIN_SUCCESS hides the paid status and LOGIN_EXPIRED shows it; any other value keeps the
             // previous one.
-            if (Global.LoginStatus == 201)
+            if (Global.LoginStatus == Global.LOGIN_SUCCESS)
                 PaidStatus = "Hidden";
-            else if (Global.LoginStatus == 204)
+            else if (Global.LoginStatus == Global.LOGIN_EXPIRED)
                 PaidStatus = "Visible";
 
 
@@ -216,10 +216,10 @@ namespace Renmenia.ViewModels
                 Global.ConnectWindow.apiCount++;
                 Console.WriteLine("Connected Count: " + Global.ConnectWindow.apiCount.ToString());
                 Global.ConnectWindow.ShowConnectedTime();
-                // Only accounts with LoginStatus 204 are held to EXPIRE_TIME. Once now passes it,
+                // Only LOGIN_EXPIRED accounts are held to EXPIRE_TIME. Once now passes it,
                 // the tunnel is torn down by the protocol's own path and the rest of the tick is
                 // skipped.
-                if (Global.LoginStatus == 204)
+                if (Global.LoginStatus == Global.LOGIN_EXPIRED)
                 {
                     DateTime now = DateTime.Now;
                     if (DateTime.Compare(now, Global.EXPIRE_TIME) > 0)
@@ -440,7 +440,7 @@ namespace Renmenia.ViewModels
                        else
                        {
 
-                           if (Global.LoginStatus == 204)
+                           if (Global.LoginStatus == Global.LOGIN_EXPIRED)
                            {
                                DateTime now = DateTime.Now;
                                if (DateTime.Compare(now, Global.EXPIRE_TIME) > 0)
@@ -760,7 +760,7 @@ namespace Renmenia.ViewModels
                             stopWatch.Stop();
                             stopWatch = null;
                         }
-                        if (Global.LoginStatus == 204)
+                        if (Global.LoginStatus == Global.LOGIN_EXPIRED)
                         {
                             DateTime now = DateTime.Now;
                             if (DateTime.Compare(now, Global.EXPIRE_TIME) > 0)
