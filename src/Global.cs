@@ -193,7 +193,7 @@ namespace Renmenia
         #endregion
         public static VersionHelper VersionHelper = new VersionHelper();
 
-        public static long IntervalTicks = 10000000;
+        public static long IntervalTicks = TimeSpan.TicksPerSecond;
         public static long VPNConnectCheckIntervalSec = 1;
         public const int VPN_CONNECT_LIMIT_TIME = 40;
 

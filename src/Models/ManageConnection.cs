@@ -128,7 +128,7 @@ namespace Renmenia.Models
                 Global.IsConnectingInConnectedStatus = false;
                 Global.ConnectWindow.notifyIcon.Icon = Properties.Resources.V2RayS;
             }
-            else if (++count > 40)
+            else if (++count > Global.VPN_CONNECT_LIMIT_TIME)
             {
                 ConnectedCheckTimer.Stop();
                 Global.FilteredListviewModel.ConnectionStatus = ConnectionStatus.ConnectFailed;

@@ -445,7 +445,7 @@ namespace Renmenia.ViewModels
                                DateTime now = DateTime.Now;
                                if (DateTime.Compare(now, Global.EXPIRE_TIME) > 0)
                                {
-                                   Global.CURRENT_WINDOW = 2;
+                                   Global.CURRENT_WINDOW = Global.SUBSCR_WIN;
                                    // Application.MainWindow is moved to the new window before the
                                    // connect window closes. Under ShutdownMode.OnMainWindowClose,
                                    // closing the current main window would end the application.
@@ -660,7 +660,7 @@ namespace Renmenia.ViewModels
                    () =>
                    {
                        Application.Current.MainWindow = Global.ProfileWindow;
-                       Global.CURRENT_WINDOW = 1;
+                       Global.CURRENT_WINDOW = Global.SETTING_WIN;
                        Global.ProfileWindow.Show();
                        Global.ConnectWindow.Close();
 
@@ -681,7 +681,7 @@ namespace Renmenia.ViewModels
                     (o) =>
                     {
                         Application.Current.MainWindow = Global.ConnectWindow;
-                        Global.CURRENT_WINDOW = 0;
+                        Global.CURRENT_WINDOW = Global.MAIN_WIN;
                         Global.ConnectWindow.Show();
                         ((Window)o).Close();
 
@@ -768,7 +768,7 @@ namespace Renmenia.ViewModels
                                 // This sets IsFromSetting to false; ShowRecordCommand sets it to
                                 // true.
                                 Global.IsFromSetting = false;
-                                Global.CURRENT_WINDOW = 2;
+                                Global.CURRENT_WINDOW = Global.SUBSCR_WIN;
                                 Global.SubscrWindow = new SubscriptionWindow();
                                 Application.Current.MainWindow = Global.SubscrWindow;
                                 Global.SubscrWindow.Show();
@@ -1146,7 +1146,7 @@ namespace Renmenia.ViewModels
                 return new ActionCommand(
                    () =>
                    {
-                       Global.CURRENT_WINDOW = 2;
+                       Global.CURRENT_WINDOW = Global.SUBSCR_WIN;
                        Global.SubscrWindow = new SubscriptionWindow();
                        Application.Current.MainWindow = Global.SubscrWindow;
                        Global.SubscrWindow.Show();
@@ -1164,7 +1164,7 @@ namespace Renmenia.ViewModels
                 return new ActionCommand(
                    () =>
                    {
-                       Global.CURRENT_WINDOW = 4;
+                       Global.CURRENT_WINDOW = Global.PROTOCOL_WIN;
                        Global.ProtocolWindow = new ProtocolWindow();
                        Application.Current.MainWindow = Global.ProtocolWindow;
                        Global.ProtocolWindow.Show();
@@ -1184,7 +1184,7 @@ namespace Renmenia.ViewModels
                    {
                        if (Global.APP_API_URL == null) return;
                        Global.IsFromSetting = true;
-                       Global.CURRENT_WINDOW = 3;
+                       Global.CURRENT_WINDOW = Global.RECORD_WIN;
                        Global.RecordWindow = new RecordWindow();
                        Application.Current.MainWindow = Global.RecordWindow;
                        Global.RecordWindow.Show();

@@ -34,7 +34,7 @@ namespace Renmenia.Views
         {
             InitializeComponent();
             Global.SubscrWindow = this;
-            Global.CURRENT_WINDOW = 2;
+            Global.CURRENT_WINDOW = Global.SUBSCR_WIN;
 
             this.Title = Global.GetTitle();
 
@@ -308,7 +308,7 @@ namespace Renmenia.Views
         {
             Global.IsFromSetting = false;
             // Window ids as used here: 0 connect, 1 profile, 2 subscription, 3 record.
-            Global.CURRENT_WINDOW = 3;
+            Global.CURRENT_WINDOW = Global.RECORD_WIN;
             Global.RecordWindow = new RecordWindow();
             Global.RecordWindow.Show();
             Global.SubscrWindow.Close();
@@ -341,13 +341,13 @@ namespace Renmenia.Views
             if (Global.IsFromSetting)
             {
                 Global.ProfileWindow.Show();
-                Global.CURRENT_WINDOW = 1;
+                Global.CURRENT_WINDOW = Global.SETTING_WIN;
                 Global.SubscrWindow.Hide();
             }
             else
             {
                 Global.ConnectWindow.Show();
-                Global.CURRENT_WINDOW = 0;
+                Global.CURRENT_WINDOW = Global.MAIN_WIN;
                 Global.SubscrWindow.Hide();
             }
         }
