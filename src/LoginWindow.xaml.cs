@@ -102,7 +102,7 @@ namespace Renmenia
             Task.Run(() =>
             {
                 Global.LocalIPAddress = RegisterWindow.GetLocalIPAddress();
-                String UUID = RegisterWindow.GetUUIDCommand();
+                String UUID = RegisterWindow.GetUUID();
                 Global.isNotCallAPI = true;
                 Global.apiFailedCount = 0;
                 Communication.GetLogin(email ?? UUID, pwd, Global.LocalIPAddress, UUID);

@@ -32,7 +32,7 @@ namespace Renmenia
     public partial class RegisterWindow : Window
     {
 
-        bool IsRemeber = false;
+        bool IsRemember = false;
 
 
         public RegisterWindow()
@@ -53,7 +53,7 @@ namespace Renmenia
             Global.ErrorWindow.Show();
             this.Close();
         }
-        internal static string GetUUIDCommand()
+        internal static string GetUUID()
         {
             string s = string.Empty;
             using (ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct"))
@@ -156,7 +156,7 @@ namespace Renmenia
 
         private void Click_Check(object sender, RoutedEventArgs e)
         {
-            IsRemeber = true;
+            IsRemember = true;
         }
 
         private void Window_Closed(object sender, EventArgs e)
@@ -200,7 +200,7 @@ namespace Renmenia
                 Task.Run(() =>
                 {
                     Global.LocalIPAddress = GetLocalIPAddress();
-                    String UUID = GetUUIDCommand();
+                    String UUID = GetUUID();
                     Global.isNotCallAPI = true;
                     Global.apiFailedCount = 0;
                     Communication.TryRegister(userName, pwd, email, mobile, code, UUID);
@@ -223,7 +223,7 @@ namespace Renmenia
                         Task.Run(() =>
                         {
                             Global.LocalIPAddress = GetLocalIPAddress();
-                            String UUID = GetUUIDCommand();
+                            String UUID = GetUUID();
                             Global.isNotCallAPI = true;
                             Global.apiFailedCount = 0;
                             Communication.GetLogin(username, password, Global.LocalIPAddress, UUID);

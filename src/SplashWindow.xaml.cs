@@ -27,7 +27,7 @@ namespace Renmenia
     /// </summary>
     public partial class SplashWindow : Window
     {
-        bool IsRemeber = false;
+        bool IsRemember = false;
 
         public SplashWindow()
         {
@@ -61,9 +61,9 @@ namespace Renmenia
         {
             BtnTransparent.Visibility = Visibility.Visible;
 
-            String UUID = GetUUIDCommand();
+            String UUID = GetUUID();
         }
-        internal static string GetUUIDCommand()
+        internal static string GetUUID()
         {
             string s = string.Empty;
             using (ManagementClass mc = new ManagementClass("Win32_ComputerSystemProduct"))
@@ -177,12 +177,12 @@ namespace Renmenia
         private void Click_Uncheck(object sender, RoutedEventArgs e)
         {
             RegistryTools.SaveSetting(Global.APP_NAME, "IsRemember", "No");
-            IsRemeber = false;
+            IsRemember = false;
         }
 
         private void Click_Check(object sender, RoutedEventArgs e)
         {
-            IsRemeber = true;
+            IsRemember = true;
         }
 
         //install

@@ -270,15 +270,15 @@ namespace Renmenia.Globals
                             else Global.LoginStatus = Global.LOGIN_SUCCESS;
 
                             // Loop through share url in case there is more than 1
-                            string sharUrl = parsedData["share_url"].ToObject<String>();
-                            string[] sharerUrlArr = sharUrl.Split(' ');
+                            string shareUrls = parsedData["share_url"].ToObject<String>();
+                            string[] shareUrlArr = shareUrls.Split(' ');
 
-                            foreach (var sharurl in sharerUrlArr)
+                            foreach (var shareUrl in shareUrlArr)
                             {
                                 // If any url contains domain
-                                if (sharurl.Contains("http"))
+                                if (shareUrl.Contains("http"))
                                 {
-                                    Global.SHARE_URL = sharurl;
+                                    Global.SHARE_URL = shareUrl;
                                     break;
                                 }
                             }
@@ -519,15 +519,15 @@ namespace Renmenia.Globals
                             else Global.LoginStatus = Global.LOGIN_SUCCESS;
 
                             // Loop through share url in case there is more than 1
-                            string sharUrl = parsedData["share_url"].ToObject<String>();
-                            string[] sharerUrlArr = sharUrl.Split(' ');
+                            string shareUrls = parsedData["share_url"].ToObject<String>();
+                            string[] shareUrlArr = shareUrls.Split(' ');
 
-                            foreach (var sharurl in sharerUrlArr)
+                            foreach (var shareUrl in shareUrlArr)
                             {
                                 // If any url contains domain
-                                if (sharurl.Contains("http"))
+                                if (shareUrl.Contains("http"))
                                 {
-                                    Global.SHARE_URL = sharurl;
+                                    Global.SHARE_URL = shareUrl;
                                     break;
                                 }
                             }
@@ -702,11 +702,11 @@ namespace Renmenia.Globals
             try
             {
                 // Build the config API
-                var loginAPI = Global.APP_API_URL + _Get_Config + serverID;
+                var configAPI = Global.APP_API_URL + _Get_Config + serverID;
 
                 // Get the response
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(configAPI)))
                 {
                     responseString = await task;
                 }
@@ -770,11 +770,11 @@ namespace Renmenia.Globals
             try
             {
                 // Build the server account API
-                var loginAPI = Global.APP_API_URL + _Get_Account + userid + "&lei=" + protocol + "&imei=" + imei + "&serverid=" + Global.ServerLocation.Location_Id;
+                var accountAPI = Global.APP_API_URL + _Get_Account + userid + "&lei=" + protocol + "&imei=" + imei + "&serverid=" + Global.ServerLocation.Location_Id;
 
                 // Get the response
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(accountAPI)))
                 {
                     responseString = await task;
                 }
@@ -889,11 +889,11 @@ namespace Renmenia.Globals
             try
             {
                 // Build the connection check API
-                var loginAPI = Global.APP_API_URL + _Check_Connect + userid;
-                Console.WriteLine("API URL: " + loginAPI);
+                var checkAPI = Global.APP_API_URL + _Check_Connect + userid;
+                Console.WriteLine("API URL: " + checkAPI);
                 // Get the response
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(checkAPI)))
                 {
                     responseString = await task;
                 }
@@ -998,11 +998,11 @@ namespace Renmenia.Globals
             try
             {
                 // Build Register API
-                var loginAPI = Global.APP_API_URL + _Get_Register + Uri.EscapeDataString(username) + "&psw=" + Uri.EscapeDataString(password) + "&email=" + Uri.EscapeDataString(email) + "&mobile=" + Uri.EscapeDataString(mobile) + "&code=" + Uri.EscapeDataString(code) + "&imei=" + deviceSeries;
+                var registerAPI = Global.APP_API_URL + _Get_Register + Uri.EscapeDataString(username) + "&psw=" + Uri.EscapeDataString(password) + "&email=" + Uri.EscapeDataString(email) + "&mobile=" + Uri.EscapeDataString(mobile) + "&code=" + Uri.EscapeDataString(code) + "&imei=" + deviceSeries;
 
                 // Get Response fron server
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(registerAPI)))
                 {
                     responseString = await task;
                 }
@@ -1101,12 +1101,12 @@ namespace Renmenia.Globals
         /**<summary>
          * Check if the given user paid recharge
          */
-        public static async void CheckPayStatus(string macAddr)
+        public static async void CheckPayStatus(string deviceSeries)
         {
             try
             {
                 // Build the login API
-                var loginAPI = Global.APP_API_URL + _Get_Login + Uri.EscapeDataString(Global.LoggedInUser) + "&psw=" + Uri.EscapeDataString(Global.Password) + "&ip=" + Global.LocalIPAddress + "&imei=" + macAddr;
+                var loginAPI = Global.APP_API_URL + _Get_Login + Uri.EscapeDataString(Global.LoggedInUser) + "&psw=" + Uri.EscapeDataString(Global.Password) + "&ip=" + Global.LocalIPAddress + "&imei=" + deviceSeries;
 
                 if (Global.Password == "temp")
                 {
@@ -1166,15 +1166,15 @@ namespace Renmenia.Globals
                             Global.Update_url = parsedData["update_url"].ToObject<string>();
 
                             // Loop through share url in case there is more than 1
-                            string sharUrl = parsedData["share_url"].ToObject<String>();
-                            string[] sharerUrlArr = sharUrl.Split(' ');
+                            string shareUrls = parsedData["share_url"].ToObject<String>();
+                            string[] shareUrlArr = shareUrls.Split(' ');
 
-                            foreach (var sharurl in sharerUrlArr)
+                            foreach (var shareUrl in shareUrlArr)
                             {
                                 // If any url contains domain
-                                if (sharurl.Contains("http"))
+                                if (shareUrl.Contains("http"))
                                 {
-                                    Global.SHARE_URL = sharurl;
+                                    Global.SHARE_URL = shareUrl;
                                     break;
                                 }
                             }
@@ -1219,7 +1219,7 @@ namespace Renmenia.Globals
                     Console.WriteLine(responseString);
                     for (int i = 0; i < Global.apiURLList.Count; i++)
                     {
-                        GetAPIFromCheckPay(Global.apiURLList[i], macAddr);
+                        GetAPIFromCheckPay(Global.apiURLList[i], deviceSeries);
                     }
                 }
             }
@@ -1228,7 +1228,7 @@ namespace Renmenia.Globals
                 Console.WriteLine(ex.Message);
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    GetAPIFromCheckPay(Global.apiURLList[i], macAddr);
+                    GetAPIFromCheckPay(Global.apiURLList[i], deviceSeries);
                 }
             }
             catch (Exception ex)
@@ -1236,11 +1236,11 @@ namespace Renmenia.Globals
                 Console.WriteLine(ex.Message);
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    GetAPIFromCheckPay(Global.apiURLList[i], macAddr);
+                    GetAPIFromCheckPay(Global.apiURLList[i], deviceSeries);
                 }
             }
         }
-        public static async void GetAPIFromCheckPay(String url, string macaddr)
+        public static async void GetAPIFromCheckPay(String url, string deviceSeries)
         {
             try
             {
@@ -1257,7 +1257,7 @@ namespace Renmenia.Globals
                         Global.isNotCallAPI = false;
                         Global.APP_API_URL = url;
                         Global.apiFailedCount = 0;
-                        CheckPayStatus(macaddr);
+                        CheckPayStatus(deviceSeries);
                     }
                 }
                 else
@@ -1284,18 +1284,18 @@ namespace Renmenia.Globals
         /**<summary>
          * Get qiandao
          * 
-         * <paramref name="port">
-         * Given port of a user
+         * <paramref name="userid">
+         * Given ID of a user
          */
-        public static async void GetQiandDao(string port)
+        public static async void GetQianDao(string userid)
         {
             try
             {
-                string loginAPI = Global.APP_API_URL + _Get_QianDao_Url + port;
+                string qianDaoAPI = Global.APP_API_URL + _Get_QianDao_Url + userid;
 
                 // Get Response of checkin
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(qianDaoAPI)))
                 {
                     responseString = await task;
                 }
@@ -1318,7 +1318,7 @@ namespace Renmenia.Globals
                     Console.WriteLine(responseString);
                     for (int i = 0; i < Global.apiURLList.Count; i++)
                     {
-                        GetAPIFromGetQianDao(Global.apiURLList[i], port);
+                        GetAPIFromGetQianDao(Global.apiURLList[i], userid);
                     }
                 }
             }
@@ -1327,7 +1327,7 @@ namespace Renmenia.Globals
                 Console.WriteLine(ex.Message);
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    GetAPIFromGetQianDao(Global.apiURLList[i], port);
+                    GetAPIFromGetQianDao(Global.apiURLList[i], userid);
                 }
             }
             catch (Exception ex)
@@ -1335,11 +1335,11 @@ namespace Renmenia.Globals
                 Console.WriteLine(ex.Message);
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    GetAPIFromGetQianDao(Global.apiURLList[i], port);
+                    GetAPIFromGetQianDao(Global.apiURLList[i], userid);
                 }
             }
         }
-        public static async void GetAPIFromGetQianDao(String url, string port)
+        public static async void GetAPIFromGetQianDao(String url, string userid)
         {
             try
             {
@@ -1356,7 +1356,7 @@ namespace Renmenia.Globals
                         Global.isNotCallAPI = false;
                         Global.APP_API_URL = url;
                         Global.apiFailedCount = 0;
-                        GetQiandDao(port);
+                        GetQianDao(userid);
                     }
                 }
                 else
@@ -1390,11 +1390,11 @@ namespace Renmenia.Globals
         {
             try
             {
-                string loginAPI = Global.APP_API_URL + _Get_Record_Url + userid + "&page=1";
+                string recordAPI = Global.APP_API_URL + _Get_Record_Url + userid + "&page=1";
 
                 // Get Response of records
                 string responseString;
-                using (Task<string> task = Task.Run(() => CallWebAPI(loginAPI)))
+                using (Task<string> task = Task.Run(() => CallWebAPI(recordAPI)))
                 {
                     responseString = await task;
                 }

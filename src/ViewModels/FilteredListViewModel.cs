@@ -125,7 +125,7 @@ namespace Renmenia.ViewModels
         string _paidStatus;
         string _notice;
 
-        string _FlashingBackround = "OFF";
+        string _FlashingBackground = "OFF";
         
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Renmenia.ViewModels
         internal void StartServerUseTimer()
         {
             timer = new DispatcherTimer();
-            timer.Tick += dispatcherTimerTick_;
+            timer.Tick += Timer_Tick;
             timer.Interval = new TimeSpan(0, 0, 0, 1, 0);
             stopWatch = new Stopwatch();
             stopWatch.Start();
@@ -263,7 +263,7 @@ namespace Renmenia.ViewModels
         /// Elapsed time is shown as hh:mm:ss, which drops whole days. For example, 25 h 3 min 4 s
         /// displays as "01:03:04".
         /// </summary>
-        private void dispatcherTimerTick_(object sender, EventArgs e)
+        private void Timer_Tick(object sender, EventArgs e)
         {
             TimeSpan elapsed = TimeSpan.FromMinutes(stopWatch.Elapsed.TotalMinutes);
             UseServerTime = elapsed.ToString("hh\\:mm\\:ss");
@@ -473,7 +473,7 @@ namespace Renmenia.ViewModels
                                // Every server request in this class is preceded by setting
                                // isNotCallAPI and resetting apiFailedCount; keep that order when
                                // adding calls.
-                               Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUIDCommand());
+                               Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUID());
 
                            }
 
@@ -595,7 +595,7 @@ namespace Renmenia.ViewModels
                    () =>
                    {
                        Global.IsServerRefresh = true;
-                       String uuid = GetUUIDCommand();
+                       String uuid = GetUUID();
                        Communication.GetServerList(Global.LoggedInUser, Global.Password, Global.LocalIPAddress, uuid);
                    },
                    () => true
@@ -634,7 +634,7 @@ namespace Renmenia.ViewModels
         /// if WMI returns none. A null UUID value throws on ToString. The result is sent with the
         /// account and server-list requests.
         /// </summary>
-        internal static String GetUUIDCommand()
+        internal static String GetUUID()
         {
 
             string uuid = string.Empty;
@@ -791,7 +791,7 @@ namespace Renmenia.ViewModels
                             {
                                 Global.isNotCallAPI = true;
                                 Global.apiFailedCount = 0;
-                                Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUIDCommand());
+                                Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUID());
                             }
                             else
                             {
@@ -813,7 +813,7 @@ namespace Renmenia.ViewModels
                                     Global.ConnectWindow.ShowConnectingStatus(Global.ServerLocation.Location);
                                     Global.isNotCallAPI = true;
                                     Global.apiFailedCount = 0;
-                                    Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUIDCommand());
+                                    Communication.GetAccount(Global.LoggedUserId, Global.VPN_PROTOCOL, GetUUID());
                                 }
                                 
                             }
@@ -1038,7 +1038,7 @@ namespace Renmenia.ViewModels
 
         public ObservableCollection<LocationData> RecentsList { get; set; }
 
-        private void TurnOnFlashingBackround()
+        private void TurnOnFlashingBackground()
         {
             FlashingBackground = "ON";
 
@@ -1047,7 +1047,7 @@ namespace Renmenia.ViewModels
         {
             get
             {
-                return _FlashingBackround;
+                return _FlashingBackground;
             }
             // Equal values return early, so bindings are not refreshed again.
             set
@@ -1056,7 +1056,7 @@ namespace Renmenia.ViewModels
                 {
                     return; // No need to refresh the page again and again
                 }
-                _FlashingBackround = value;
+                _FlashingBackground = value;
                 OnPropertyChanged(nameof(FlashingBackground));
             }
         }
@@ -1206,7 +1206,7 @@ namespace Renmenia.ViewModels
 
                        Global.isNotCallAPI = true;
                        Global.apiFailedCount = 0;
-                       Communication.GetQiandDao(Global.LoggedUserId);
+                       Communication.GetQianDao(Global.LoggedUserId);
                    },
                    () => true
                    );

@@ -45,7 +45,7 @@ namespace Renmenia.Views
             // price and then have it overwritten.
             isFirst = false;
 
-            IntProductTitle();
+            InitProductTitle();
             InitUSPrice();
             InitDeviceCount();
             // Index 2 matches the default checkStatus, so the total shown on open belongs to the
@@ -53,7 +53,7 @@ namespace Renmenia.Views
             TbTotalPrice.Text = Global.ProductList[2].PriceDetail;
         }
 
-        void IntProductTitle()
+        void InitProductTitle()
         {
             // The XAML columns run year, half year, quarter, month from left to right, so the
             // first title block takes the last product.
@@ -285,7 +285,7 @@ namespace Renmenia.Views
             if (result == MessageBoxResult.OK)
             {
                 // Reads the machine UUID that is passed to CheckPayStatus.
-                string uuid = GetUUIDCommand();
+                string uuid = GetUUID();
 
                 // These globals are set before CheckPayStatus, so the check starts with a zero
                 // failure count.
@@ -316,7 +316,7 @@ namespace Renmenia.Views
         /// <summary>
         /// Get Unique ID from device
         /// </summary>
-        internal static string GetUUIDCommand()
+        internal static string GetUUID()
         {
             // Stays empty if WMI returns no Win32_ComputerSystemProduct instance. A null UUID
             // value throws at ToString.
