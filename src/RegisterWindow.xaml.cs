@@ -93,9 +93,8 @@ namespace Renmenia
                 string result = System.Text.Encoding.Default.GetString(a); //Convert the byte to a string with the default encoding.
                 IP4Address = Regex.Match(result, @"(\d{1,3}\.){3}\d{1,3}").ToString(); //Get rid of all the tags so we've just got the IP
             }
-            catch (WebException webex)
+            catch (WebException)
             {
-                webex.Message.ToString();
             }
             return IP4Address;
         }

@@ -45,7 +45,7 @@ namespace Renmenia
             {
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    Communication.GetMainURLs(Global.apiURLList[i].ToString());
+                    Communication.GetMainURLs(Global.apiURLList[i]);
                 }
             }
         }
@@ -105,9 +105,8 @@ namespace Renmenia
                 string result = System.Text.Encoding.Default.GetString(a); //Convert the byte to a string with the default encoding.
                 IP4Address = Regex.Match(result, @"(\d{1,3}\.){3}\d{1,3}").ToString(); //Get rid of all the tags so we've just got the IP
             }
-            catch (WebException webex)
+            catch (WebException)
             {
-                webex.Message.ToString();
             }
             return IP4Address;
         }
@@ -272,16 +271,12 @@ namespace Renmenia
         {
             if (getOSInfo().Contains("7"))
             {
-                String output = RunCommand(Global.TapPath + @"\tap_windows_9.24.2_Win7.exe");
+                RunCommand(Global.TapPath + @"\tap_windows_9.24.2_Win7.exe");
             }
             else
             {
-                String output = RunCommand(Global.TapPath + @"\tap_windows_9.24.2_Win10.exe");
+                RunCommand(Global.TapPath + @"\tap_windows_9.24.2_Win10.exe");
             }
-
-            Task.Run(() =>
-            {
-            });
         }
 
         public string RunCommand(string filename, string arguments = "")
@@ -300,10 +295,7 @@ namespace Renmenia
             };
             process.Start();
 
-
-            string output = "";
-
-            return output;
+            return "";
         }
 
 
@@ -345,7 +337,7 @@ namespace Renmenia
                 }
                 for (int i = 0; i < Global.apiURLList.Count; i++)
                 {
-                    Communication.GetMainURLs(Global.apiURLList[i].ToString());
+                    Communication.GetMainURLs(Global.apiURLList[i]);
                 }
             }
 

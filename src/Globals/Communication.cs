@@ -180,7 +180,7 @@ namespace Renmenia.Globals
                 if (!responseString.Equals(""))
                 {
                     // Convert to JSON format
-                    var data = JObject.Parse(responseString.ToString());
+                    var data = JObject.Parse(responseString);
 
                     // Get sys data array
                     var sysArray = JArray.Parse(data["sys"].ToString());
@@ -419,7 +419,7 @@ namespace Renmenia.Globals
                 if (!responseString.Contains(_Exception_Prefix))
                 {
                     // Convert to JSON format
-                    var sysObj = JObject.Parse(responseString.ToString());
+                    var sysObj = JObject.Parse(responseString);
 
                     // Get sys data array
                     var response = JArray.Parse(sysObj["sys"].ToString());
@@ -713,7 +713,7 @@ namespace Renmenia.Globals
 
                 if (!responseString.Contains(_Exception_Prefix))
                 {
-                    var sysObj = JObject.Parse(responseString.ToString());
+                    var sysObj = JObject.Parse(responseString);
 
                     // Parse server object to JSON format then array
                     var serverObj = JObject.FromObject(sysObj["server"]);
@@ -781,14 +781,13 @@ namespace Renmenia.Globals
 
                 if (!responseString.Contains(_Exception_Prefix))
                 {
-                    var serverResponses = JArray.Parse(responseString.ToString());
+                    var serverResponses = JArray.Parse(responseString);
                     foreach (var datum in serverResponses)
                     {
                         var parsedData = JObject.Parse(datum.ToString());
 
                         Global.LoggedUUID = parsedData["uuid"].ToObject<string>();
                         Global.VpnUsername = parsedData["username_open"].ToObject<string>();
-                        Global.VpnPassword = parsedData["password_open"].ToObject<string>();
                         Global.VpnPassword = parsedData["password_open"].ToObject<string>();
                         Global.V2rayConfig = parsedData["v2ray_config"].ToObject<string>();
                         string isTrafficLimit = parsedData["traffic_limit"].ToObject<string>();
@@ -900,7 +899,7 @@ namespace Renmenia.Globals
 
                 if (!responseString.Contains(_Exception_Prefix))
                 {
-                    var serverResponses = JArray.Parse(responseString.ToString());
+                    var serverResponses = JArray.Parse(responseString);
                     foreach (var datum in serverResponses)
                     {
                         var parsedData = JObject.Parse(datum.ToString());
@@ -1010,7 +1009,7 @@ namespace Renmenia.Globals
                 if (!responseString.Contains(_Exception_Prefix))
                 {
                     // Convert response string to JSON Array
-                    var response = JArray.Parse(responseString.ToString());
+                    var response = JArray.Parse(responseString);
 
                     // Parse user status
                     foreach (var datum in response)
@@ -1123,7 +1122,7 @@ namespace Renmenia.Globals
 
                 if (!responseString.Contains(_Exception_Prefix))
                 {
-                    var sysObj = JObject.Parse(responseString.ToString());
+                    var sysObj = JObject.Parse(responseString);
 
                     // Convert response string to JSON Array
                     var response = JArray.Parse(sysObj["sys"].ToString());
@@ -1523,7 +1522,7 @@ namespace Renmenia.Globals
 
                 if (!responseString.Contains(_Exception_Prefix))
                 {
-                    var sysObj = JObject.Parse(responseString.ToString());
+                    var sysObj = JObject.Parse(responseString);
 
                     // Get sys data array
                     var response = JArray.Parse(sysObj["sys"].ToString());
@@ -1600,7 +1599,6 @@ namespace Renmenia.Globals
                                 string PingStatusStyle = serverAvailable ? "Green" : "Red";
                                 string AvailableVisibility = serverAvailable ? "Visible" : "Hidden";
 
-                                locations[i].ServerTest = locations[i].ServerTest;
                                 locations[i].Ping = ping;
                                 locations[i].StatusVisibility = statusVisibility;
                                 locations[i].PingStatus = PingStatus;

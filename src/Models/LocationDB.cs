@@ -17,7 +17,7 @@ namespace Renmenia.Models
             Locations = LocationLists;
             Global.Locations = Locations;
 
-            if (Global.IsServerRefresh == true)
+            if (Global.IsServerRefresh)
             {
                 Global.FilteredListviewModel = new FilteredListViewModel();
             }

@@ -55,7 +55,7 @@ namespace Renmenia.Models
 
         public static void InstallAdapter()
         {
-            string result = RunCommand("TapInstall.bat");
+            RunCommand("TapInstall.bat");
         }
 
         public static System.Windows.Media.ImageSource ToImageSource(this System.Drawing.Icon icon)
@@ -121,7 +121,7 @@ namespace Renmenia.Models
                 Global.FilteredListviewModel.StartServerUseTimer();
                 Global.FilteredListviewModel.FlashingBackground = "OFF";
                 ConnectedCheckTimer.Stop();
-                if (Global.IsServerRefresh == true)
+                if (Global.IsServerRefresh)
                 {
                     Global.ConnectWindow.ShowConnectedStatus();
                 }
@@ -155,9 +155,7 @@ namespace Renmenia.Models
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
 
-            var content = "";
-
-            return content;
+            return "";
         }
 
         public static void CheckConnection()
@@ -195,7 +193,6 @@ namespace Renmenia.Models
                 fileContents.Add(line);
             }
             reader.Close();
-            var ip = Global.ServerLocation.IP;
             StreamWriter writer;
             for (int i = 0; i < fileContents.Count; i++)
             {
@@ -224,8 +221,6 @@ namespace Renmenia.Models
 
         public static void SetDNS(string[] DnsString)
         {
-            var DSNStrings = DnsString;
-
             var activeInterface = GetActiveEthernetOrWifiNetworkInterface();
             if (activeInterface == null)
                 return;
@@ -241,7 +236,7 @@ namespace Renmenia.Models
                         var newDNS = managementObject.GetMethodParameters("SetDNSServerSearchOrder");
                         if (newDNS != null)
                         {
-                            newDNS["DNSServerSearchOrder"] = DSNStrings;
+                            newDNS["DNSServerSearchOrder"] = DnsString;
                             managementObject.InvokeMethod("SetDNSServerSearchOrder", newDNS, null);
                         }
                     }

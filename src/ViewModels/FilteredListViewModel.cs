@@ -184,7 +184,7 @@ namespace Renmenia.ViewModels
                 Global.isNotCallAPI = true;
                 Global.apiFailedCount = 0;
 
-                Communication.CheckUserStatus(Global.LoggedUserId.ToString());
+                Communication.CheckUserStatus(Global.LoggedUserId);
             }
 
             Global.CheckAndSetForeground();
@@ -1472,27 +1472,20 @@ namespace Renmenia.ViewModels
             // installer. Everything else, including "", picks the Win10 one.
             if (getOSInfo().Contains("7"))
             {
-                String result = RunCommand(Global.TapPath + "\\tap_windows_9.24.2_Win7.exe","");
+                RunCommand(Global.TapPath + "\\tap_windows_9.24.2_Win7.exe","");
             }
 
             else
             {
-                String result = RunCommand(Global.TapPath + "\\tap_windows_9.24.2_Win10.exe","");
+                RunCommand(Global.TapPath + "\\tap_windows_9.24.2_Win10.exe","");
             }
-            
-            Task.Run(() =>
-            {
-
-
-            });
         }
         /// <summary>
         /// Starts the file hidden and returns without waiting for it to exit.
         /// </summary>
         public string RunCommand(string filename, string arguments = "")
         {
-            Process p;
-            p = new Process();
+            Process p = new Process();
 
             //添加启动参数    
             p.StartInfo = new ProcessStartInfo
@@ -1508,9 +1501,7 @@ namespace Renmenia.ViewModels
             p.Start();
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
-            string result = "";
-
-            return result;
+            return "";
 
         }
         /// <summary>
@@ -1546,8 +1537,7 @@ namespace Renmenia.ViewModels
         /// </summary>
         private void InstallTapAdapter()
         {
-            bool blnResult = CheckAdapter();
-            if (!blnResult)
+            if (!CheckAdapter())
             {
 
                 MessageBoxResult result = MessageBox.Show((string)Application.Current.Resources["notice_install_adapter"], "Renmenia 15.10.10", MessageBoxButton.OKCancel);

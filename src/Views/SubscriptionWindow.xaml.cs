@@ -27,7 +27,7 @@ namespace Renmenia.Views
         private int deviceIndex = 0;
         /// <summary>
         /// True only while the constructor sets the initial device selection, so setPrice does not
-        /// write TbTotalPrice before line 44 does.
+        /// write TbTotalPrice before the constructor does.
         /// </summary>
         private bool isFirst = true;
         public SubscriptionWindow()
@@ -111,9 +111,7 @@ namespace Renmenia.Views
                 // a total of 150+60 = 210元.
                 int devicePrice = deviceIndex * 5;
                 // checkStatus is the product index, 0 (month) to 3 (year)
-                if (checkStatus == 0)
-                    devicePrice = devicePrice;
-                else if (checkStatus == 1)
+                if (checkStatus == 1)
                     devicePrice = devicePrice * 3;
                 else if (checkStatus == 2)
                     devicePrice = devicePrice * 6;
@@ -129,9 +127,7 @@ namespace Renmenia.Views
                 // Same scaling without the factor 5. Example: deviceIndex 2 with checkStatus 3
                 // gives 24 and a total of 174美金.
                 int devicePrice = deviceIndex;
-                if (checkStatus == 0)
-                    devicePrice = devicePrice;
-                else if (checkStatus == 1)
+                if (checkStatus == 1)
                     devicePrice = devicePrice * 3;
                 else if (checkStatus == 2)
                     devicePrice = devicePrice * 6;
@@ -182,14 +178,7 @@ namespace Renmenia.Views
             // setBorderStyle and 3 for ProductList.
             setBorderStyle(4);
             checkStatus = 3;
-            if (checkMethod != 2)
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
-            else
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
+            TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
         }
         /// <summary>
         /// Click Subscribe2 button event 
@@ -198,14 +187,7 @@ namespace Renmenia.Views
         {
             setBorderStyle(3);
             checkStatus = 2;
-            if (checkMethod != 2)
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
-            else
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
+            TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
         }
         /// <summary>
         /// Click Subscribe3 button event 
@@ -214,14 +196,7 @@ namespace Renmenia.Views
         {
             setBorderStyle(2);
             checkStatus = 1;
-            if (checkMethod != 2)
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
-            else
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
+            TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
         }
         /// <summary>
         ///  Click Subscribe4 button event 
@@ -230,14 +205,7 @@ namespace Renmenia.Views
         {
             setBorderStyle(1);
             checkStatus = 0;
-            if (checkMethod != 2)
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
-            else
-            {
-                TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
-            }
+            TbTotalPrice.Text = Global.ProductList[checkStatus].PriceDetail;
         }
 
         /// <summary>
